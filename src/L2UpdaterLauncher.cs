@@ -51,8 +51,6 @@ namespace L2FreeBot {
                 UseShellExecute = false,
                 CreateNoWindow = true,
                 WindowStyle = ProcessWindowStyle.Hidden,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
                 RedirectStandardInput = true
             };
 
@@ -60,8 +58,6 @@ namespace L2FreeBot {
             // script end of input.
             var proc = Process.Start(psi);
             if (proc != null) {
-                try { proc.StandardOutput.Close(); } catch { }
-                try { proc.StandardError.Close(); } catch { }
                 try { proc.StandardInput.Close(); } catch { }
             }
         }

@@ -8,13 +8,13 @@ check() { if eval "$2"; then pass=$((pass + 1)); else fail=$((fail + 1)); echo "
 fresh() {
   d=$(mktemp -d); s=$d/settings; mkdir "$s"
   cp "$root/src/bin/Debug/net48/L2UpdaterLauncher.exe" "$d"
-  echo '(Get-Location).Path | Set-Content ran.txt' > "$s/L2Updater.ps1"
+  echo '/bin/echo out && (Get-Location).Path | Set-Content ran.txt' > "$s/L2Updater.ps1"
 }
-launch() { (cd / && timeout 60 mono "$d/L2UpdaterLauncher.exe"); }
+launch() { (cd / && timeout 60 mono "$d/L2UpdaterLauncher.exe" >/dev/null); }
 ran() { for i in $(seq 150); do [ -s "$s/ran.txt" ] && return; sleep 0.2; done; false; }
 
 fresh; launch
-check "updater runs in settings/" 'ran && [ "$(cat "$s/ran.txt")" = "$s" ]'
+check "updater runs in settings/ and can print" 'ran && [ "$(cat "$s/ran.txt")" = "$s" ]'
 
 fresh; printf 'disableselfupdate = 1\nDisableSelfUpdate=10\nOther=1\n' > "$s/_settings.ini"; launch
 check "only DisableSelfUpdate=1 turns to 0" 'ran && [ "$(cat "$s/_settings.ini")" = "$(printf "disableselfupdate = 0\nDisableSelfUpdate=10\nOther=1")" ]'
