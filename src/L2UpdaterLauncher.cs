@@ -34,7 +34,7 @@ namespace L2FreeBot {
                 // Case-insensitive and per line, so "DisableSelfUpdate = 1" becomes
                 // "DisableSelfUpdate = 0"; values other than a lone 1 stay as they are.
                 var newText = System.Text.RegularExpressions.Regex.Replace(text,
-                    @"(?im)^(DisableSelfUpdate\s*=\s*)1\s*$",
+                    @"(?im)^(DisableSelfUpdate\s*=\s*)1(?=[^\S\n]*$)",
                     "${1}0");
                 // Rewrites the file only when a line actually changed.
                 if (!string.Equals(text, newText, StringComparison.Ordinal)) {
